@@ -1,12 +1,17 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 namespace Chaos
 {
+    public enum States
+    {
+        TitleScreen,
+        Game
+    }
+
     public class MLPGame : Game
     {
         /// <summary>
@@ -44,13 +49,13 @@ namespace Chaos
             graphics.PreferredBackBufferHeight = 600;
             graphics.PreferredBackBufferWidth = 800;
             Content.RootDirectory = "Content";
-            Window.Title = "Chaos game w/ twilight or something";
             IsMouseVisible = true;
             mainGame = new GameState();
         }
 
         protected override void Initialize()
         {
+            Window.Title = "Chaos game w/ twilight or something";
             base.Initialize();
         }
 

@@ -8,6 +8,12 @@ using System.Collections.Generic;
 
 namespace Chaos
 {
+    public enum PlayerState
+    {
+        Walking,
+        Jumping
+    }
+
     public class Player
     {
         private Texture2D spriteSheet;
