@@ -146,12 +146,13 @@ namespace Chaos
                 mainGame.Draw(gameTime, spriteBatch);
             }
 
-            // These draws sit outside any Begin/End pair, so they rely on a batch already being
-            // open when Paused is true.
+            // The pause overlay and button go on top, in a batch of their own.
             if (Paused)
             {
+                spriteBatch.Begin();
                 spriteBatch.Draw(PauseOverlayGraphic, new Rectangle(0, 0, 800, 600), Color.White);
                 spriteBatch.Draw(PauseButtonGraphic, new Rectangle(10, 10, 100, 120), Color.White);
+                spriteBatch.End();
             }
 
             base.Draw(gameTime);
