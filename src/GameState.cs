@@ -55,6 +55,7 @@ namespace Chaos
         private SoundEffect purchaseSound;
 
         private float rotationSpeed = 0f;
+        private KeyboardState lastKeyboardState;
 
         public GameState()
         {
@@ -154,20 +155,19 @@ namespace Chaos
             }
 
             //Upgrade purchase
-            if (!playerDead)
+            if (playerDead)
             {
-                // The check runs every frame while the key is held, so one long press can buy the
-                // upgrade several times as long as coins last.
-                if (coins >= 10 && keyboardState.IsKeyDown(Keys.D1))
+                // A key counts only on the frame it goes down, so one press buys once.
+                if (coins >= 10 && keyboardState.IsKeyDown(Keys.D1) && lastKeyboardState.IsKeyUp(Keys.D1))
                 {
                     coins -= 10;
                     doubleJump = true;
                     purchaseSound.Play();
                 }
-                // The jump upgrade costs 10 coins for the first three purchases (jumpAdd 0, 30,
-                // 60), then rises by 10 each time: at jumpAdd 90 it costs 30, and at 120 it costs
-                // 40. Integer division happens before the multiply.
-                if (coins >= Math.Max(10, jumpAdd / 30 * 10) && keyboardState.IsKeyDown(Keys.D2))
+                // The jump upgrade costs 10 coins for the first two purchases (jumpAdd 0, 30),
+                // then rises by 10 each time: at jumpAdd 60 it costs 20, and at 90 it costs 30.
+                // Integer division happens before the multiply.
+                if (coins >= Math.Max(10, jumpAdd / 30 * 10) && keyboardState.IsKeyDown(Keys.D2) && lastKeyboardState.IsKeyUp(Keys.D2))
                 {
                     // The price is worked out again here from jumpAdd before jumpAdd changes, so
                     // the coins taken match the price just checked.
@@ -176,6 +176,7 @@ namespace Chaos
                     purchaseSound.Play();
                 }
             }
+            lastKeyboardState = keyboardState;
 
             // This angle keeps dropping every frame, dead or alive. The death screen uses it to
             // spin the player sprite.
