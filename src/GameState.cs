@@ -104,7 +104,7 @@ namespace Chaos
             for (int i = 0; i < 5; i++)
             {
                 Cloud cloud = new Cloud(800 + random.Next(0, 200), 10);
-                cloud.Type = random.Next(1, 4);
+                cloud.Type = random.Next(1, 5);
                 cloud.Speed = random.Next(2, 5);
                 cloudObjects.Add(cloud);
             }
@@ -158,7 +158,7 @@ namespace Chaos
             if (playerDead)
             {
                 // A key counts only on the frame it goes down, so one press buys once.
-                if (coins >= 10 && keyboardState.IsKeyDown(Keys.D1) && lastKeyboardState.IsKeyUp(Keys.D1))
+                if (!doubleJump && coins >= 10 && keyboardState.IsKeyDown(Keys.D1) && lastKeyboardState.IsKeyUp(Keys.D1))
                 {
                     coins -= 10;
                     doubleJump = true;
@@ -280,9 +280,8 @@ namespace Chaos
                 c.Update();
                 if (c.X < -300)
                 {
-                    // Next(1, 4) only returns 1 to 3, so the cloud4 branch in Draw is never
-                    // reached by these assignments.
-                    c.Type = new Random().Next(1, 4);
+                    // Next(1, 5) returns 1 to 4, one for each cloud texture in Draw.
+                    c.Type = new Random().Next(1, 5);
                     c.Y = 10;
                     c.X = 1000;
                     // Clouds that respawn move at 5 to 9 per frame, faster than the 2 to 4 they

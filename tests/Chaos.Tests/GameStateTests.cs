@@ -58,6 +58,9 @@ namespace Chaos.Tests
             driver.Frames(3, Keys.D1);
             Assert.Equal(35, GameState.coins);
             Assert.True(GameState.doubleJump);
+            driver.Frames(1);
+            driver.Frames(3, Keys.D1);
+            Assert.Equal(35, GameState.coins);
             driver.Frames(3, Keys.D2);
             Assert.Equal(25, GameState.coins);
             Assert.Equal(30, GameState.jumpAdd);
