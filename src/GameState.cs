@@ -130,7 +130,7 @@ namespace Chaos
             // Score goes up by a quarter of the player's speed each frame, rounded toward zero, so
             // a speed below 4 adds nothing.
             if (!playerDead)
-                score += (int)player.speed/4;
+                score += player.speed/4;
 
             //Check for reset
             KeyboardState keyboardState = Keyboard.GetState();

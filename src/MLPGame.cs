@@ -88,7 +88,6 @@ namespace Chaos
         protected override void Update(GameTime gameTime)
         {
             KeyboardState keyboardState = Keyboard.GetState();
-            MouseState mouseState = Mouse.GetState();
             
             if (keyboardState.IsKeyDown(Keys.Enter) && state == States.TitleScreen)
             {

@@ -93,8 +93,7 @@ namespace Chaos
             Keys[] pressedKeys = keyboardState.GetPressedKeys();
             for(int i = 0; i < pressedKeys.Length; i++)
             {
-                Keys tempKey = pressedKeys[i];
-                switch (tempKey)
+                switch (pressedKeys[i])
                 {
                     // Space key -- start jumping
                     case Keys.Space:
@@ -275,7 +274,7 @@ namespace Chaos
         {
             spriteBatch.Draw(spriteSheet, new Rectangle(X, Y, spriteSize, spriteSheet.Height), new Rectangle(frame * spriteSize, 0, spriteSize, spriteSheet.Height), Color.White);
             // The meter is 200 pixels wide at speed 40, scaled in proportion to the current speed.
-            spriteBatch.Draw(speedMeter, new Rectangle(5, 5, (int)Math.Round(200 * (speed / 40d)), speedMeter.Height), Microsoft.Xna.Framework.Color.White);
+            spriteBatch.Draw(speedMeter, new Rectangle(5, 5, (int)Math.Round(200 * (speed / 40d)), speedMeter.Height), Color.White);
 
             if (displayPowerupMessage)
                 spriteBatch.DrawString(font, powerupMessage, new Vector2(5, 600 - font.MeasureString(powerupMessage).Y), Color.Red);
