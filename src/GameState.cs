@@ -54,7 +54,7 @@ namespace Chaos
 
         private SoundEffect purchaseSound;
 
-        private float rotationSpeed = 0f;
+        private float rotation = 0f;
         private KeyboardState lastKeyboardState;
 
         public GameState()
@@ -180,7 +180,7 @@ namespace Chaos
 
             // This angle keeps dropping every frame, dead or alive. The death screen uses it to
             // spin the player sprite.
-            rotationSpeed -= 0.05f;
+            rotation -= 0.05f;
 
             //Check if ground goes off screen, delete it
             foreach (Ground g in groundObjects)
@@ -246,11 +246,11 @@ namespace Chaos
                 if (p.X < -100)
                     powerupObjectsDel.Add(p);
             }
-            foreach (Bush p in bushObjects)
+            foreach (Bush b in bushObjects)
             {
-                p.X -= player.speed;
-                if (p.X < -p.texture.Width)
-                    bushObjectsDel.Add(p);
+                b.X -= player.speed;
+                if (b.X < -b.texture.Width)
+                    bushObjectsDel.Add(b);
             }
 
             //Remove
@@ -269,9 +269,9 @@ namespace Chaos
                 powerupObjects.Remove(p);
             }
             //Remove
-            foreach (Bush p in bushObjectsDel)
+            foreach (Bush b in bushObjectsDel)
             {
-                bushObjects.Remove(p);
+                bushObjects.Remove(b);
             }
 
             //Update clouds
@@ -312,8 +312,8 @@ namespace Chaos
             foreach (Powerup p in powerupObjects)
                 spriteBatch.Draw(p.texture, p.rect, Color.White);
 
-            foreach (Bush p in bushObjects)
-                spriteBatch.Draw(p.texture, p.rect, Color.White);
+            foreach (Bush b in bushObjects)
+                spriteBatch.Draw(b.texture, b.rect, Color.White);
 
             //Draw clouds
             foreach (Cloud c in cloudObjects)
@@ -346,7 +346,7 @@ namespace Chaos
                 spriteBatch.DrawString(font, "You ran " + score + " meters and earned " + Math.Floor((double)score / 750) + " coins", new Vector2(10, 10 + font.MeasureString("Score").Y), Color.White);
                 // The source is the first 125-pixel-wide frame of the sprite sheet. It rotates
                 // about a point 87 in from the left and halfway down.
-                spriteBatch.Draw(playerTexture, new Rectangle(400, 300, 125, playerTexture.Height), new Rectangle(0, 0, 125, playerTexture.Height), Color.White, rotationSpeed, new Vector2(87, playerTexture.Height/2), SpriteEffects.None, 0);
+                spriteBatch.Draw(playerTexture, new Rectangle(400, 300, 125, playerTexture.Height), new Rectangle(0, 0, 125, playerTexture.Height), Color.White, rotation, new Vector2(87, playerTexture.Height/2), SpriteEffects.None, 0);
                 spriteBatch.DrawString(font, "Press enter to restart!", new Vector2(10, 10 + font.MeasureString("Score").Y * 2), Color.White);
 
                 //Draw upgrades

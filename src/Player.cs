@@ -193,11 +193,11 @@ namespace Chaos
                 }
             }
             // Check for running into bushes
-            foreach (Bush spike in bushObjects)
+            foreach (Bush bush in bushObjects)
             {
-                if (spike.rect.Intersects(new Rectangle(X + 40, Y, spriteSize - 40, spriteSheet.Height)))
+                if (bush.rect.Intersects(new Rectangle(X + 40, Y, spriteSize - 40, spriteSheet.Height)))
                 {
-                    GameState.RemoveBush(spike);
+                    GameState.RemoveBush(bush);
                     hitSound.Play();
                     // A bush costs 2 speed, but only while speed is above 3.
                     if (speed > 3)
