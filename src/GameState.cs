@@ -197,8 +197,6 @@ namespace Chaos
 
                     //Create new ground
                     int size = groundObjects.Count;
-                    // A new Random each time is seeded from the clock, so segments made in the
-                    // same frame can get identical heights and bush counts.
                     Random random = new Random();
                     // The new segment goes after the existing ones using the list count. Removal
                     // has not happened yet, so size still includes the segment that is leaving.

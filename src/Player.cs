@@ -117,7 +117,7 @@ namespace Chaos
             }
             
             // The player moves right only until the sprite is centred on the 800-pixel screen, at
-            // X = 335; after that the speed presumably drives the scrolling instead.
+            // X = 335; after that the speed drives the scrolling instead.
             if (!(X >= (400 - spriteSize/2)))
             {
                 X += speed ;
